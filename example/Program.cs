@@ -1,8 +1,5 @@
-/*
- * The start: does the host's part. The loader starts the item mod, then the plug-in from this
- * program's folder, which holds TornFeather.language; the player rebinds the item's key to G; the
- * game finishes loading; then each game language's lookup shows the item's four texts.
- */
+// The start: the host's part. The loader starts the item mod, then the plug-in beside
+// TornFeather.language; the player rebinds the key to G; the game loads; each language is looked up.
 using System;
 using System.Collections.Generic;
 using BepInEx.Bootstrap;
@@ -16,15 +13,12 @@ TornFeather.instance.Key = "G";
 RoR2Application.onLoadFinished?.Invoke();
 
 // The item mod's own English texts, which every game language holds.
-const string Prefix = "ITEM_SANDSWEPT_TORN_FEATHER_";
 var english = new Dictionary<string, string> {
-    [Prefix + "NAME"] = "Torn Feather",
-    [Prefix + "PICKUP"] = "Hold <style=cIsUtility>G</style> to glide.",
-    [Prefix + "DESCRIPTION"] = "Hold <style=cIsUtility>G</style> to glide for up to 3 seconds.",
-    [Prefix + "LORE"] = "A torn feather, still warm."
+    ["ITEM_SANDSWEPT_TORN_FEATHER_NAME"] = "Torn Feather",
+    ["ITEM_SANDSWEPT_TORN_FEATHER_PICKUP"] = "Hold <style=cIsUtility>G</style> to glide.",
+    ["ITEM_SANDSWEPT_TORN_FEATHER_DESCRIPTION"] = "Glide for 3 seconds.",
+    ["ITEM_SANDSWEPT_TORN_FEATHER_LORE"] = "Still warm."
 };
-foreach (string code in new[] { "en", "pt-BR", "fr", "uk", "ja" }) {
-    var language = new Language(code, english);
+foreach (string code in new[] { "en", "pt-BR", "fr", "uk", "ja" })
     foreach (string token in english.Keys)
-        Console.WriteLine(code + " " + token + ": " + language.GetLocalizedStringByToken(token));
-}
+        Console.WriteLine(code + " " + token + ": " + new Language(code, english).GetLocalizedStringByToken(token));

@@ -19,9 +19,10 @@ namespace MonoMod.RuntimeDetour {
         private static bool passThrough;
 
         public Hook(MethodBase from, Delegate to) {
+            if (!Targets.ContainsKey(from))
+                Harmony.Patch(from, new HarmonyMethod(typeof(Hook).GetMethod(nameof(Prefix),
+                    BindingFlags.Static | BindingFlags.NonPublic)));
             Targets[from] = to;
-            Harmony.Patch(from, new HarmonyMethod(typeof(Hook).GetMethod(nameof(Prefix),
-                BindingFlags.Static | BindingFlags.NonPublic)));
         }
 
         private static bool Prefix(MethodBase __originalMethod, object __instance, object[] __args,

@@ -9,8 +9,7 @@ using System.Text.Json;
 namespace SimpleJSON {
     public static class JSON {
         public static JSONNode Parse(string text) {
-            using (JsonDocument document = JsonDocument.Parse(text))
-                return new JSONNode(document.RootElement.Clone());
+            return new JSONNode(JsonSerializer.Deserialize<JsonElement>(text));
         }
     }
 
