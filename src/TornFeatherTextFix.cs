@@ -25,9 +25,9 @@ namespace Torrenix.PackTextFix {
         private static bool onlyPortugueseElsewhere;
 
         private void Awake() {
-            Assembly language = Chainloader.PluginInfos["com.TeamSandswept.Sandswept"].Instance.GetType().Assembly;
-            feather = language.GetType("Sandswept.Items.Reds.TornFeather");
-            Type open = language.GetType("Sandswept.Items.ItemBase`1");
+            Assembly sandswept = Chainloader.PluginInfos["com.TeamSandswept.Sandswept"].Instance.GetType().Assembly;
+            feather = sandswept.GetType("Sandswept.Items.Reds.TornFeather");
+            Type open = sandswept.GetType("Sandswept.Items.ItemBase`1");
             // If either type is missing, nothing is installed and the game keeps the mod's own
             // texts.
             if (feather == null || open == null) {
