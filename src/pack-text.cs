@@ -55,7 +55,7 @@ namespace Torrenix.PackTextFix {
                     JSONNode root = JSON.Parse(File.ReadAllText(path));
                     foreach (string code in root.Keys)
                         foreach (string token in tokens) {
-                            string text = (string)root[code][token];
+                            string text = root[code][token];
                             if (string.IsNullOrEmpty(text))
                                 continue;
                             Dictionary<string, string> byCode;
